@@ -37,7 +37,7 @@ namespace UBIK.SmartModelling.DataExchange
         #region Public Properties
         public String DefaultNameSpace { get; protected set; }
         public String ImportFilePath { get;  protected set; }
-        public UBIKEnvironment Environment { get; protected set; }
+        public UBIKEnvironment Environment { get { return UbikEnvironment; } protected set { UbikEnvironment = value; } }
         #endregion "Public Properties"
 
         #region Private Fields

@@ -1,4 +1,5 @@
 using System.Threading.Tasks;
+using UBIK.Kernel;
 using UBIK.SmartModelling.Common.CommonAccess;
 using UBIK.SmartModelling.Common.Merger;
 using UBIK.SmartModelling.Common.Models;
@@ -12,6 +13,11 @@ namespace UBIK.SmartModelling.DataExchange
     /// </summary>
     public abstract class SmartModelImporter
     {
+        /// <summary>
+        /// The environment whose kernel Save stores the models in.
+        /// </summary>
+        public UBIKEnvironment UbikEnvironment { get; set; }
+
         /// <summary>
         /// Constructs a Ubik smart model situation. Implement as needed.
         /// It needs not be thread safe, as calls are synchronized within the importer.
@@ -40,7 +46,7 @@ namespace UBIK.SmartModelling.DataExchange
         public Task<Situation> BuildSmartModelSituationAsync()
         {
             // No Try, we want clients to throw the eventual exception
-            return new Task<Situation>(BuildSmartModelSituation);
+            return Task.Run<Situation>(BuildSmartModelSituation);
         }
 
         /// <summary>
@@ -77,6 +83,14 @@ namespace UBIK.SmartModelling.DataExchange
             PerformanceMetrics metrics = null;
             var imported = SmartModelSynchronizer.SaveToKernel(GetSmartModelProvider(UbikEnvironment), situation, ref metrics);
             return imported;
+        }
+
+        /// <summary>
+        /// Returns the smart model provider of the environment's kernel.
+        /// </summary>
+        protected SmartModelProvider GetSmartModelProvider(UBIKEnvironment environment)
+        {
+            return new SmartModelProvider(environment);
         }
     }
 }
