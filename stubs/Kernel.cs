@@ -31,16 +31,22 @@ namespace UBIK.SmartModelling.Common.Merger
         /// </summary>
         public static Situation Merge(Situation source, Situation target, bool mergeOrphans, bool mergeOnlyRoot, bool ignoreDeletedRoot, MergeMode mode)
         {
+            Dictionary<Guid, int> indexById = new Dictionary<Guid, int>();
+            for (int i = 0; i < target.AllModels.Count; i++)
+            {
+                indexById[target.AllModels[i].UBIKID] = i;
+            }
             foreach (SMObject model in source.AllModels)
             {
-                int index = target.AllModels.FindIndex(existing => existing.UBIKID == model.UBIKID);
-                if (index < 0)
+                int index;
+                if (indexById.TryGetValue(model.UBIKID, out index))
                 {
-                    target.AllModels.Add(model);
+                    target.AllModels[index] = model;
                 }
                 else
                 {
-                    target.AllModels[index] = model;
+                    indexById[model.UBIKID] = target.AllModels.Count;
+                    target.AllModels.Add(model);
                 }
             }
             return target;
