@@ -1,14 +1,20 @@
 using System;
 using System.IO;
+using System.Linq;
 using UBIK.SmartModelling.Common.Models;
 
 namespace UBIK.SmartModelling.DataExchange.Tests
 {
     /// <summary>
-    /// Writes small catalogue exports for the tests.
+    /// Writes small catalogue exports for the tests, and finds a model by name.
     /// </summary>
     internal static class Catalogue
     {
+        public static T Named<T>(Situation situation, string name) where T : SMObject
+        {
+            return situation.AllModels.OfType<T>().Single(model => model.Name == name);
+        }
+
         public static string Write(string body)
         {
             string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xml");

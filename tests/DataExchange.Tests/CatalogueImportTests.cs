@@ -13,11 +13,6 @@ namespace UBIK.SmartModelling.DataExchange.Tests
 {
     public class CatalogueImportTests
     {
-        private static T Named<T>(Situation situation, string name) where T : SMObject
-        {
-            return situation.AllModels.OfType<T>().Single(model => model.Name == name);
-        }
-
         private static SMMetaProxyProperty ProxyPropertyOf(Situation situation, string name)
         {
             return situation.AllModels.OfType<SMMetaProxyProperty>().Single(model => model.MetaProperty.Name == name);

@@ -4,6 +4,7 @@ using System.Linq;
 using UBIK.SmartModelling.Common.Models;
 using UBIK.SmartModelling.Common.Models.ACM;
 using Xunit;
+using static UBIK.SmartModelling.DataExchange.Tests.Catalogue;
 
 namespace UBIK.SmartModelling.DataExchange.Tests
 {
@@ -16,11 +17,6 @@ namespace UBIK.SmartModelling.DataExchange.Tests
         private static Situation Build(string workbook)
         {
             return new OleDBSmartModelImporter(Path.Combine(AppContext.BaseDirectory, "Data", workbook), "Plant").BuildSmartModelSituation();
-        }
-
-        private static T Named<T>(Situation situation, string name) where T : SMObject
-        {
-            return situation.AllModels.OfType<T>().Single(model => model.Name == name);
         }
 
         [Fact]
