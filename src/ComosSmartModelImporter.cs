@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Xml;
 using System.Xml.XPath;
@@ -94,8 +95,8 @@ namespace UBIK.SmartModelling.DataExchange
                     using (XmlReader reader = XmlReader.Create(ImportFilePath, readerSettings))
                         xpDoc = new XPathDocument(reader);
                     XPathNavigator nav = xpDoc.CreateNavigator();
-                    // Read errors are swallowed inside, so a bad file yields a partial or empty
-                    // model set rather than an exception.
+                    // Read errors are passed on to the caller, so a bad file gives an exception
+                    // rather than a partial or empty model set.
                     ReadMetaConfiguration(nav);
 
                     #region Unit and SelectiveList Smartmodels
@@ -149,14 +150,13 @@ namespace UBIK.SmartModelling.DataExchange
                             {
                                 // Factor
                                 double smFactor;
-                                // TryParse uses the current culture, so the decimal separator in
-                                // the file must match it; for example "1,5" parses as 1.5 only
-                                // under a comma culture.
-                                if (Double.TryParse(comosItem.Factor, out smFactor))
+                                // The file's numbers use a dot as decimal separator, whatever the
+                                // current culture; for example "1.5" parses as 1.5.
+                                if (Double.TryParse(comosItem.Factor, NumberStyles.Float, CultureInfo.InvariantCulture, out smFactor))
                                     smItem.Factor = smFactor;
                                 // AddTerm
                                 double smAddTerm;
-                                if (Double.TryParse(comosItem.AddTerm, out smAddTerm))
+                                if (Double.TryParse(comosItem.AddTerm, NumberStyles.Float, CultureInfo.InvariantCulture, out smAddTerm))
                                     smItem.Offset = smAddTerm;
                                 
                                 // Unit item UIDs are global across groups; a repeated UID keeps
@@ -224,9 +224,9 @@ namespace UBIK.SmartModelling.DataExchange
                                     importSituation.AllModels.Add(smProperty);
                                     
                                     // Export ?
-                                    bool export = comosDataProp.SyncMethod.Equals("20") || comosDataProp.SyncMethod.Equals("30");
+                                    bool export = "20".Equals(comosDataProp.SyncMethod) || "30".Equals(comosDataProp.SyncMethod);
                                     // Import ?
-                                    bool import = comosDataProp.SyncMethod.Equals("10") || comosDataProp.SyncMethod.Equals("30");
+                                    bool import = "10".Equals(comosDataProp.SyncMethod) || "30".Equals(comosDataProp.SyncMethod);
                                     
                                     // The last argument is left default, so data properties are
                                     // never external primary keys.
@@ -511,8 +511,7 @@ namespace UBIK.SmartModelling.DataExchange
 
         #region Read in
         /// <summary>
-        /// Any exception stops reading and is discarded, leaving whatever was gathered up to that
-        /// point.
+        /// Any exception stops reading and is passed on to the caller.
         /// </summary>
         private void ReadMetaConfiguration(XPathNavigator nav)
         {
@@ -568,7 +567,7 @@ namespace UBIK.SmartModelling.DataExchange
             }
             catch(Exception)
             { 
-                
+                throw;
             }
         }
 

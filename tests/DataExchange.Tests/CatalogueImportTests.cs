@@ -62,6 +62,8 @@ namespace UBIK.SmartModelling.DataExchange.Tests
             Assert.Same(kilowatt, Assert.Single(Named<SMUnit>(situation, "Power").UnitItems));
             Assert.Equal(1000, kilowatt.Factor);
             Assert.Equal(5, kilowatt.Offset);
+
+            Assert.Throws<ArgumentException>(() => Build(Class("C3", "<Name>Twice</Name><Name>Again</Name>")));
         }
 
         [Fact]
@@ -126,11 +128,12 @@ namespace UBIK.SmartModelling.DataExchange.Tests
                 Property("P1", Edit("Master", "A"), "<SyncMethod>10</SyncMethod>")
                 + Property("P2", Edit("Client", "A"), "<SyncMethod>20</SyncMethod>")
                 + Property("P3", Edit("Timestamp", "A"), "<SyncMethod>30</SyncMethod>")
-                + Property("P4", Edit("Undefined", "A"), "<SyncMethod>0</SyncMethod>")));
+                + Property("P4", Edit("Undefined", "A"), "<SyncMethod>0</SyncMethod>")
+                + Property("P5", Edit("Unset", "A"), "")));
 
             Assert.Equal(
-                new[] { (true, false), (false, true), (true, true), (false, false) },
-                new[] { "Master", "Client", "Timestamp", "Undefined" }.Select(name => (ProxyPropertyOf(situation, name).Import, ProxyPropertyOf(situation, name).Export)));
+                new[] { (true, false), (false, true), (true, true), (false, false), (false, false) },
+                new[] { "Master", "Client", "Timestamp", "Undefined", "Unset" }.Select(name => (ProxyPropertyOf(situation, name).Import, ProxyPropertyOf(situation, name).Export)));
         }
 
         [Fact]
@@ -148,7 +151,7 @@ namespace UBIK.SmartModelling.DataExchange.Tests
         public void UnparsedUnitTextKeepsDefaultsAndListValueComesFromIndexOne()
         {
             CultureInfo culture = CultureInfo.CurrentCulture;
-            CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
             Situation situation;
             try
             {
