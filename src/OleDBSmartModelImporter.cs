@@ -32,8 +32,8 @@ namespace UBIK.SmartModelling.DataExchange
         }
 
         /// <summary>
-        /// Any failure while reading or parsing is swallowed, and an empty Situation is returned.
-        /// The generated application and context are then left out too.
+        /// Any failure while reading or parsing is passed on to the caller once the connection is
+        /// closed.
         /// </summary>
         protected override Situation InternalBuildSmartModelSituation()
         {
@@ -70,6 +70,7 @@ namespace UBIK.SmartModelling.DataExchange
             }
             catch (Exception)
             {
+                throw;
             }
             finally
             {
@@ -150,9 +151,10 @@ namespace UBIK.SmartModelling.DataExchange
                 {
                     SMObject currentModel = null;
 
-                    // Throws KeyNotFoundException for a non-empty cell under a column whose header
-                    // has neither prefix, because such columns are never put in the map.
-                    SMObject metaModel = metaModelsByColumn[i];
+                    // A column whose header has neither prefix is not in the map, so its cells
+                    // give no meta model and are skipped.
+                    SMObject metaModel;
+                    metaModelsByColumn.TryGetValue(i, out metaModel);
                        
                     if (metaModel is SMMetaClass)
                     {
@@ -206,21 +208,22 @@ namespace UBIK.SmartModelling.DataExchange
             }
               
             // Binds to the nearest instance to the left in this row. If the row has no class value
-            // before this column, the result is null and the loop below throws.
+            // before this column, the result is null and the property belongs to no instance.
             instance = (SMInstance)GetLastInstance(smartModelsByRowItem, index);
              
             SMProperty property = null;
 
-            foreach (var prop in instance.Properties)
-            {
-                // Matches an existing property by name, so a later row that reuses an instance
-                // overwrites its earlier value.
-                if (prop.Name.Equals(metaObject.Name))
+            if (instance != null)
+                foreach (var prop in instance.Properties)
                 {
-                    property = prop;
-                    break;
+                    // Matches an existing property by name, so a later row that reuses an instance
+                    // overwrites its earlier value.
+                    if (prop.Name.Equals(metaObject.Name))
+                    {
+                        property = prop;
+                        break;
+                    }
                 }
-            }
 
             SMObject model;
 
@@ -405,8 +408,6 @@ namespace UBIK.SmartModelling.DataExchange
                 metaModel = CommonAccess.SmartModelFactory.CreateMetaClass2MetaPropertySmartModel(Guid.NewGuid(), lastMetaClass, metaProperty);
 
                 // An "MP:" column left of every "MC:" column makes lastMetaClass null and throws.
-                // So does any column to its left that produced no meta model, because
-                // metaModels[j] then has no entry.
                 lastMetaClass.MetaProperties.Add(metaModel as SMMetaClass2MetaProperty);
             }
 
@@ -419,7 +420,8 @@ namespace UBIK.SmartModelling.DataExchange
 
             for (int j = index - 1; j >= 0; j--)
             {
-                SMObject model = metaModels[j];
+                SMObject model;
+                metaModels.TryGetValue(j, out model);
 
                 if (model is SMMetaClass)
                 {

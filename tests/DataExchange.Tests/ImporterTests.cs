@@ -63,14 +63,13 @@ namespace UBIK.SmartModelling.DataExchange.Tests
         }
 
         [Fact]
-        public void BlankPathOrMissingFileGivesEmptySituation()
+        public void MissingCatalogueGivesEmptySituationAndMissingWorkbookThrows()
         {
             string missing = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
 
             Assert.Empty(new ComosSmartModelImporter(" ").BuildSmartModelSituation().AllModels);
             Assert.Empty(new ComosSmartModelImporter(missing + ".xml").BuildSmartModelSituation().AllModels);
-            Assert.Empty(new OleDBSmartModelImporter("").BuildSmartModelSituation().AllModels);
-            Assert.Empty(new OleDBSmartModelImporter(missing + ".xlsx").BuildSmartModelSituation().AllModels);
+            Assert.Throws<FileNotFoundException>(() => new OleDBSmartModelImporter(missing + ".xlsx").BuildSmartModelSituation());
         }
     }
 }

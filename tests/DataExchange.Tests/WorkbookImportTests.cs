@@ -63,10 +63,25 @@ namespace UBIK.SmartModelling.DataExchange.Tests
             Assert.Equal(new[] { "B2", "Pump", "Pump" }, situation.AllModels.OfType<SMProperty>().Select(property => property.PropertyValue));
         }
 
+        /// <summary>
+        /// Data/loose.xlsx: "MC:Area|Remark|MP:Building", a description row, then "North|ok|B1"
+        /// and "|x|B9".
+        /// </summary>
         [Fact]
-        public void PropertyColumnLeftOfEveryClassGivesEmptySituation()
+        public void UnprefixedColumnIsSkippedAndValueWithoutInstanceKeepsNoOwner()
         {
-            Assert.Empty(Build("headless.xlsx").AllModels);
+            Situation situation = Build("loose.xlsx");
+
+            Assert.Equal(new[] { "Building" }, Named<SMMetaClass>(situation, "Area").MetaProperties.Select(link => link.MetaProperty.Name));
+            Assert.Equal(new[] { "North" }, situation.AllModels.OfType<SMInstance>().Select(instance => instance.Name));
+            Assert.Equal("B1", Assert.Single(Named<SMInstance>(situation, "North").Properties).PropertyValue);
+            Assert.Null(situation.AllModels.OfType<SMProperty>().Single(property => property.PropertyValue == "B9").Instance);
+        }
+
+        [Fact]
+        public void PropertyColumnLeftOfEveryClassThrows()
+        {
+            Assert.Throws<NullReferenceException>(() => Build("headless.xlsx"));
         }
     }
 }
