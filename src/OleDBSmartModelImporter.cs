@@ -311,8 +311,8 @@ namespace UBIK.SmartModelling.DataExchange
             // Make child connection with closest instance
 
             bool found = false;
-            // The first instance found to the left in this row becomes the parent. A connection
-            // object is added on every link, even when the same class pair has been linked before.
+            // The first instance found to the left in this row becomes the parent. Each class pair
+            // gets one connection, however many rows link it.
             SMScopedInstance scopedInstance = (SMScopedInstance)acm[instance];
 
             for (int i = index - 1; i >= 0; i--)
@@ -336,17 +336,22 @@ namespace UBIK.SmartModelling.DataExchange
 
                         SMMetaClass scopedMetaClas = ((SMScopedObject<SMMetaClass>)((SMScopedMetaClass)scopedMetaClass)).SMObject;
 
-                        SMScopedConnection acmConnection = CommonAccess.SmartModelFactory.CreateScopedConnectionSmartModel(
-                            Guid.NewGuid(), DefaultNameSpace,
-                            "VII_REF_" + currentMetaClass.Name + "_" + scopedMetaClas.Name,
-                            "ReferenceViewItem " + currentMetaClass.Name
-                                + " <-> " + scopedMetaClas.Name,
-                            currentMetaClass, scopedMetaClas, ctx,
-                            null);
+                        string connectionName = "VII_REF_" + currentMetaClass.Name + "_" + scopedMetaClas.Name;
 
-                        ctx.AllConnections.Add(acmConnection);
+                        if (!ctx.AllConnections.Any(connection => connection.Name == connectionName))
+                        {
+                            SMScopedConnection acmConnection = CommonAccess.SmartModelFactory.CreateScopedConnectionSmartModel(
+                                Guid.NewGuid(), DefaultNameSpace,
+                                connectionName,
+                                "ReferenceViewItem " + currentMetaClass.Name
+                                    + " <-> " + scopedMetaClas.Name,
+                                currentMetaClass, scopedMetaClas, ctx,
+                                null);
 
-                        acmConnection.AreDirectDependenciesSpecified = true;
+                            ctx.AllConnections.Add(acmConnection);
+
+                            acmConnection.AreDirectDependenciesSpecified = true;
+                        }
                         
                         found = true;
                         break;

@@ -47,8 +47,8 @@ namespace UBIK.SmartModelling.DataExchange.Tests
             Assert.Equal(new[] { "P-101", "P-102" }, Named<SMScopedInstance>(situation, "North").Children.Select(child => child.SMObject.Name));
             Assert.Equal(new[] { scopedArea }, context.RootScopes);
             Assert.Equal(new[] { "North", "South" }, context.RootObjects.Select(root => root.Name));
-            Assert.Equal(3, context.AllConnections.Count);
-            Assert.Equal((area, equipment), (context.AllConnections[0].From, context.AllConnections[0].To));
+            SMScopedConnection connection = Assert.Single(context.AllConnections);
+            Assert.Equal((area, equipment), (connection.From, connection.To));
         }
 
         [Fact]
