@@ -224,9 +224,9 @@ namespace UBIK.SmartModelling.DataExchange
                                     importSituation.AllModels.Add(smProperty);
                                     
                                     // Export ?
-                                    bool export = "20".Equals(comosDataProp.SyncMethod) || "30".Equals(comosDataProp.SyncMethod);
+                                    bool export = ComosStrings.SyncMethod.Client.Equals(comosDataProp.SyncMethod) || ComosStrings.SyncMethod.Timestamp.Equals(comosDataProp.SyncMethod);
                                     // Import ?
-                                    bool import = "10".Equals(comosDataProp.SyncMethod) || "30".Equals(comosDataProp.SyncMethod);
+                                    bool import = ComosStrings.SyncMethod.Master.Equals(comosDataProp.SyncMethod) || ComosStrings.SyncMethod.Timestamp.Equals(comosDataProp.SyncMethod);
                                     
                                     // The last argument is left default, so data properties are
                                     // never external primary keys.
@@ -295,8 +295,9 @@ namespace UBIK.SmartModelling.DataExchange
                     foreach (var linkPropPair in m_comosLinkSMMetaProperties.Values)
                     {
                         ComosPropertyModel comosProperty = (ComosPropertyModel)linkPropPair.ComosModel;
-                        // Only LinkType "10" targets a class; other link types keep no reference.
-                        if (comosProperty.LinkType == "10")
+                        // Only the Reference link type targets a class; other link types keep no
+                        // reference.
+                        if (comosProperty.LinkType == ComosStrings.LinkTypes.Reference)
                         {
                             ComosSmartModelPair comosMetaObjPair;
                             if (m_comosSMMetaclasses.TryGetValue(comosProperty.LinkTarget, out comosMetaObjPair))

@@ -408,7 +408,7 @@ namespace UBIK.SmartModelling.DataExchange
                 // Search for last metaclass
                 SMMetaClass lastMetaClass = GetLastMetaClassModel(metaModels, index);
 
-                SMMetaProperty metaProperty = CommonAccess.SmartModelFactory.CreateMetaPropertySmartModel(Guid.NewGuid(), DefaultNameSpace, table.Rows[0].ItemArray[index].ToString().Substring(3), table.Rows[1].ItemArray[index].ToString(), (PropertyTypes)2, false);
+                SMMetaProperty metaProperty = CommonAccess.SmartModelFactory.CreateMetaPropertySmartModel(Guid.NewGuid(), DefaultNameSpace, table.Rows[0].ItemArray[index].ToString().Substring(3), table.Rows[1].ItemArray[index].ToString(), PropertyTypes.String, false);
 
                 metaModel = CommonAccess.SmartModelFactory.CreateMetaClass2MetaPropertySmartModel(Guid.NewGuid(), lastMetaClass, metaProperty);
 
