@@ -88,8 +88,7 @@ namespace UBIK.SmartModelling.DataExchange
 
                         while (localizationEnumer.MoveNext())
                         {
-                            var value = localizationEnumer.Current.Value;
-                            localization.Add(localizationEnumer.Current.Name, value);
+                            localization.Add(localizationEnumer.Current.Name, localizationEnumer.Current.Value);
                         }
 
                         // A node with a missing or non-numeric LCID is dropped silently, together
@@ -463,8 +462,7 @@ namespace UBIK.SmartModelling.DataExchange
 
             if (xsdObject is T)
             {
-                var temp = (object) xsdObject;
-                typedXsdObject = (T) temp;
+                typedXsdObject = (T)(object)xsdObject;
                 return typedXsdObject != null;
             }
             else

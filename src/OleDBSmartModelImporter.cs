@@ -88,11 +88,11 @@ namespace UBIK.SmartModelling.DataExchange
                     {
                         // A meta property is reachable only through its class link, so it is added
                         // alongside that link.
-                        situation.AllModels.Add((SMObject)item);
+                        situation.AllModels.Add(item);
 
                         if (item is SMMetaClass2MetaProperty)
                         {
-                            situation.AllModels.Add((SMObject) ((SMMetaClass2MetaProperty)item).MetaProperty);
+                            situation.AllModels.Add(((SMMetaClass2MetaProperty)item).MetaProperty);
                         }
                     }
                 }
@@ -101,20 +101,18 @@ namespace UBIK.SmartModelling.DataExchange
                 {
                     foreach (var item in content)
                     {
-                        situation.AllModels.Add((SMObject)item);
+                        situation.AllModels.Add(item);
                     }
                 }
 
-                situation.AllModels.Add((SMObject)app);
-                situation.AllModels.Add((SMObject)ctx);
+                situation.AllModels.Add(app);
+                situation.AllModels.Add(ctx);
 
                 if (acm != null)
                 {
                     foreach (var item in acm.Values)
                     {
-                        SMObject obj = (SMObject) item;
-
-                        situation.AllModels.Add(obj);
+                        situation.AllModels.Add((SMObject)item);
                     }
                 }
             }
@@ -292,7 +290,7 @@ namespace UBIK.SmartModelling.DataExchange
 
                 ((SMMetaClass) metaObject).Instances.Add(instance as SMInstance);
 
-                IScopedObject acmInstance = (IScopedObject)CommonAccess.SmartModelFactory
+                IScopedObject acmInstance = CommonAccess.SmartModelFactory
                     .CreateScopedInstanceSmartModel((SMInstance)instance,
                     (SMScopedMetaClass)acmMetaClass);
 
@@ -332,9 +330,7 @@ namespace UBIK.SmartModelling.DataExchange
 
                         SMMetaClass currentMetaClass = (SMMetaClass)metaModelsByColumn[i];
 
-                        SMScopedMetaClass metaClassIResult = (SMScopedMetaClass)acm[currentMetaClass];
-
-                        SMMetaClass scopedMetaClas = ((SMScopedObject<SMMetaClass>)((SMScopedMetaClass)scopedMetaClass)).SMObject;
+                        SMMetaClass scopedMetaClas = ((SMScopedMetaClass)scopedMetaClass).SMObject;
 
                         string connectionName = "VII_REF_" + currentMetaClass.Name + "_" + scopedMetaClas.Name;
 
@@ -401,7 +397,7 @@ namespace UBIK.SmartModelling.DataExchange
             if (table.Rows[0].ItemArray[index].ToString().StartsWith("MC:"))
             {
                 metaModel = CommonAccess.SmartModelFactory
-                    .CreateMetaClassSmartModel(Guid.NewGuid(), DefaultNameSpace, table.Rows[0].ItemArray[index].ToString().Substring(3), table.Rows[1].ItemArray[index].ToString(), (SMMetaClass) null);
+                    .CreateMetaClassSmartModel(Guid.NewGuid(), DefaultNameSpace, table.Rows[0].ItemArray[index].ToString().Substring(3), table.Rows[1].ItemArray[index].ToString(), null);
             }
             else if (table.Rows[0].ItemArray[index].ToString().StartsWith("MP:"))
             {
@@ -466,9 +462,7 @@ namespace UBIK.SmartModelling.DataExchange
                 // is TABLE_NAME.
                 string firstTable = schema.Rows[0].ItemArray[2].ToString();
 
-                DataTable dataTable = GetDataTable(oleConn, firstTable);
-
-                return dataTable;
+                return GetDataTable(oleConn, firstTable);
         }
 
         protected virtual DataTable GetDataTable(OleDbConnection oleConn, string tableName)

@@ -81,8 +81,7 @@ namespace UBIK.SmartModelling.DataExchange
         {
             // Passed by ref for the synchronizer to fill; the value is discarded after the call.
             PerformanceMetrics metrics = null;
-            var imported = SmartModelSynchronizer.SaveToKernel(GetSmartModelProvider(UbikEnvironment), situation, ref metrics);
-            return imported;
+            return SmartModelSynchronizer.SaveToKernel(GetSmartModelProvider(UbikEnvironment), situation, ref metrics);
         }
 
         /// <summary>
