@@ -382,12 +382,12 @@ namespace UBIK.SmartModelling.DataExchange
         private Boolean TryCreateMetaProperty(ComosPropertyModel comosProp, out SMMetaProperty smMetaProperty)
         {
             smMetaProperty = null;
-            string description = "";
+            string name = "";
             if (!String.IsNullOrWhiteSpace(comosProp.Tab))
-                description = comosProp.Tab + "_";
-            description += comosProp.Name;
+                name = comosProp.Tab + "_";
+            name += comosProp.Name;
 
-            smMetaProperty = CommonAccess.SmartModelFactory.CreateMetaPropertySmartModel(Guid.NewGuid(), DefaultNameSpace, description, comosProp.GetInternationalDescription(XmlStrings.Languages.English), EvaluatePropertyType(comosProp));
+            smMetaProperty = CommonAccess.SmartModelFactory.CreateMetaPropertySmartModel(Guid.NewGuid(), DefaultNameSpace, name, comosProp.GetInternationalDescription(XmlStrings.Languages.English), EvaluatePropertyType(comosProp));
             if (smMetaProperty != null)
             {
                 SetInternationalDescriptions(comosProp, smMetaProperty);

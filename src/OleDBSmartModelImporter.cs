@@ -321,27 +321,27 @@ namespace UBIK.SmartModelling.DataExchange
                 {
                     if (smartModel is SMInstance)
                     {
-                        SMScopedInstance parentInstances = (SMScopedInstance)acm[smartModel];
+                        SMScopedInstance parentInstance = (SMScopedInstance)acm[smartModel];
 
-                        if (!parentInstances.Children.Contains(scopedInstance))
+                        if (!parentInstance.Children.Contains(scopedInstance))
                         { 
-                            parentInstances.Children.Add(scopedInstance);
+                            parentInstance.Children.Add(scopedInstance);
                         }
 
-                        SMMetaClass currentMetaClass = (SMMetaClass)metaModelsByColumn[i];
+                        SMMetaClass parentMetaClass = (SMMetaClass)metaModelsByColumn[i];
 
-                        SMMetaClass scopedMetaClas = ((SMScopedMetaClass)scopedMetaClass).SMObject;
+                        SMMetaClass childMetaClass = ((SMScopedMetaClass)scopedMetaClass).SMObject;
 
-                        string connectionName = "VII_REF_" + currentMetaClass.Name + "_" + scopedMetaClas.Name;
+                        string connectionName = "VII_REF_" + parentMetaClass.Name + "_" + childMetaClass.Name;
 
                         if (!ctx.AllConnections.Any(connection => connection.Name == connectionName))
                         {
                             SMScopedConnection acmConnection = CommonAccess.SmartModelFactory.CreateScopedConnectionSmartModel(
                                 Guid.NewGuid(), DefaultNameSpace,
                                 connectionName,
-                                "ReferenceViewItem " + currentMetaClass.Name
-                                    + " <-> " + scopedMetaClas.Name,
-                                currentMetaClass, scopedMetaClas, ctx,
+                                "ReferenceViewItem " + parentMetaClass.Name
+                                    + " <-> " + childMetaClass.Name,
+                                parentMetaClass, childMetaClass, ctx,
                                 null);
 
                             ctx.AllConnections.Add(acmConnection);
